@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds pairs of old and new materials; the swap runs at Start and on Restart.
+/// </summary>
+public class MaterialChanger : MonoBehaviour {
+  public List<MaterialPair> materialPairs = new List<MaterialPair>();
+
+  [System.Serializable]
+  public struct MaterialPair {
+    public Material oldMat;
+    public Material newMat;
+  }
+
+  protected void Start() {
+    ChangeMaterials();
+  }
+  public void Restart() {
+    ChangeMaterials();
+  }
+
+  public void ChangeMaterials() {
+  }
+}
