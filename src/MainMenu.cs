@@ -401,6 +401,8 @@ public class MainMenu : MonoBehaviour {
     }
   }
 
+  public void LogInFb() { StartCoroutine(PrivateLogInFb()); }
+
   IEnumerator PrivateLogInFb() {
     if (BaseGameManager<LevelGameManager>.GetInstance().IsFBLoggedIn()) {
       BaseGameManager<LevelGameManager>.GetInstance().LogoutFB();
