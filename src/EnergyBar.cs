@@ -10,6 +10,13 @@ public class EnergyBar : MonoBehaviour {
   private float playTime = 1f;
 
   public void Play(Action callback) {
+    // Hidden for premium players: nothing to play, so the callback comes at once.
+    if (!gameObject.activeInHierarchy) {
+      if (callback != null) {
+        callback();
+      }
+      return;
+    }
     GetComponent<Animator>().Play("Base Layer.EnergyBar", 0, 0);
     StartCoroutine(CallBack(callback));
   }

@@ -16,5 +16,7 @@ public class FPSDisplay : MonoBehaviour
 
     void OnGUI()
     {
+        if (isEnabled)
+            GUI.Label(new Rect(0, 0, Screen.width, Screen.height / 50), string.Format("{0:0.0} ms ({1:0.} fps)", deltaTime * 1000.0f, 1.0f / deltaTime));
     }
 }

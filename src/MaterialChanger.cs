@@ -21,5 +21,12 @@ public class MaterialChanger : MonoBehaviour {
   }
 
   public void ChangeMaterials() {
+    foreach (Renderer r in GetComponentsInChildren<Renderer>()) {
+      Material[] mats = r.sharedMaterials;
+      for (int i = 0; i < mats.Length; i++)
+        foreach (MaterialPair pair in materialPairs)
+          if (mats[i] == pair.oldMat) mats[i] = pair.newMat;
+      r.sharedMaterials = mats;
+    }
   }
 }

@@ -54,6 +54,7 @@ public class StartPS : MonoBehaviour
         {
             ResetPS();
             ps.playbackSpeed = 1.0f;
+            isStarted = true;
         }
     }
 }

@@ -131,8 +131,6 @@ namespace UnityEngine
         public static ILocalUser localUser => Active.localUser;
         public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
         public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
-        public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
 
         class Local : ISocialPlatform, ILocalUser
         {
@@ -141,8 +139,6 @@ namespace UnityEngine
             public void Authenticate(Action<bool> callback) => callback(false);
             public void ShowAchievementsUI() { }
             public void ShowLeaderboardUI() { }
-            public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback(false);
-            public void ReportScore(long score, string board, Action<bool> callback) => callback(false);
         }
     }
 
@@ -167,8 +163,6 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ShowAchievementsUI();
         void ShowLeaderboardUI();
-        void ReportProgress(string achievementID, double progress, Action<bool> callback);
-        void ReportScore(long score, string board, Action<bool> callback);
     }
 }
 

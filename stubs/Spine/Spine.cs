@@ -3,7 +3,8 @@
 using System.Collections.Generic;
 
 namespace Spine {
-  public class Animation {
+  // Named apart from UnityEngine.Animation, which FinishScreen uses beside `using Spine`.
+  public class TrackAnimation {
     public string Name;
     public float Duration = 5f;
   }
@@ -17,7 +18,7 @@ namespace Spine {
   }
 
   public class TrackEntry {
-    public Animation Animation;
+    public TrackAnimation Animation;
     public bool Loop;
     public float Time;
     public float EndTime { get { return Animation.Duration; } }
@@ -33,7 +34,7 @@ namespace Spine {
 
     // The stand-in starts a queued entry when the one before it ends; delay is not modelled.
     public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) {
-      var entry = new TrackEntry { Animation = new Animation { Name = animationName }, Loop = loop };
+      var entry = new TrackEntry { Animation = new TrackAnimation { Name = animationName }, Loop = loop };
       if (!tracks.ContainsKey(trackIndex)) tracks[trackIndex] = new List<TrackEntry>();
       tracks[trackIndex].Add(entry);
       return entry;

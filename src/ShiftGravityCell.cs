@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The fox jumps from here jumpShiftLength cells, flying level.
+/// </summary>
+public class ShiftGravityCell : MonoBehaviour
+{
+}
