@@ -115,17 +115,16 @@ public static class LevelScene
         foreach (var (c, point, d) in course)
         {
             var p = point.MoveBy(shift);
-            int k = letters.IndexOf(c);
-            var cell = cells[p] = k < 0 ? Cell(field.transform, p, drop, typeof(NormalCell)) : Cell(field.transform, p, drop, typeof(NormalCell), types[k]);
+            var cell = cells[p] = Cell(field.transform, p, drop, typeof(NormalCell));
+            if (letters.IndexOf(c) >= 0) cell.gameObject.AddComponent(types[letters.IndexOf(c)]);
             Obj("Node", spline.transform, cell.transform.position);
             if (c == 'o') Set(cell, "hasBonus", true);
             if (c == 'C') cell.gameObject.AddComponent<ReviveCell>().direction = new Vector2(d.X, d.Y);
             if (c == 'R') cell.GetComponent<RotateCell>().clockwise = true;
-            if (c == 'B') cell.GetComponent<BoostCell>().trailPrefab = Effect("BoostTrail");
-            if (c == 'B') cell.GetComponent<BoostCell>().trailPrefab.AddComponent<ParticleTrailEmitter>();
-            if (c == 'm') cell.gameObject.AddComponent<MovingJumpCell>();
+            if (c == 'B') (cell.GetComponent<BoostCell>().trailPrefab = Effect("BoostTrail")).AddComponent<ParticleTrailEmitter>();
             if (c == 'm')
             {
+                cell.gameObject.AddComponent<MovingJumpCell>();
                 // Sideways to the course, so the fox can jump on and off it.
                 var way = FieldBehavior.PointToLocal(d);
                 Set(cell.GetComponent<MovingCell>(), "movingDirection", new Vector3(way.z, 0, -way.x).normalized * 0.3f);
@@ -138,8 +137,8 @@ public static class LevelScene
             if (c == 'S') Set(field, "startCell", cell.GetComponent<Block>());
             if (c == 'E') Set(field, "finishCell", cell.GetComponent<Block>());
         }
-        var tele = course.FindIndex(x => x.c == 'T');
-        Set(cells[course[tele].p.MoveBy(shift)].GetComponent<TeleportCell>(), "target", cells[course[tele + 1].p.MoveBy(shift)]);
+        int Index(char c) => course.FindIndex(x => x.c == c);
+        Set(cells[course[Index('T')].p.MoveBy(shift)].GetComponent<TeleportCell>(), "target", cells[course[Index('T') + 1].p.MoveBy(shift)]);
         // Holes around the course.
         foreach (var p in cells.Keys.ToList())
             for (var d = new FlatHexPoint(0, 1); ; )
@@ -149,8 +148,8 @@ public static class LevelScene
                 if ((d = d.Rotate60()) == new FlatHexPoint(0, 1)) break;
             }
         gameplay.pathSpline = spline;
+        // Where the fox runs past the course's i-th cell.
         Vector3 Place(int i) => spline.transform.GetChild(i).position + Vector3.up;
-        int Index(char c) => course.FindIndex(x => x.c == c);
         Set(gameplay, "dropsNeeded", Course.Count(c => c == 'o'), "timeNeeded", 30f);
 
         // The fox.
@@ -200,7 +199,7 @@ public static class LevelScene
 
         if (levelId == 0)
         {
-            // The slowdown stops the fox on the first corner, where the circle turns it left.
+            // On the second drop, so the slowdown stops the fox on the first corner, where the circle turns it left.
             var slow = Trigger("TutorialSlowdown", Place(2), Vector3.one).gameObject.AddComponent<TutorialCollider>();
             Set(slow, "gameplay", gameplay, "Slowdown", true);
             Set(Trigger("TutorialJump", Place(Index('J') - 1), Vector3.one).gameObject.AddComponent<TutorialCollider>(), "gameplay", gameplay);
@@ -234,8 +233,9 @@ public static class LevelScene
         Set(Obj("Cloud", null).AddComponent<YAnimator>(), "yOffset", 0.5f, "speed", 1f);
         Obj("Stone", Obj("Spinner", null).transform).transform.parent.gameObject.AddComponent<Spinner>();
         Set(Obj("Bird", null).AddComponent<SplineAnimator>(), "spline", spline, "speed", 0.05f, "wrapMode", WrapMode.Loop);
-        var comet = Obj("Comet", null, Place(0) + new Vector3(0, 5, 0));
-        comet.AddComponent<Rigidbody>();
+        // Circling the course's start.
+        var comet = Obj("Comet", null, Place(1) + new Vector3(0, 5, 0));
+        comet.AddComponent<Rigidbody>().velocity = new Vector3(0, 0, 1.4f);
         Set(comet.AddComponent<SplineAnimatorGravity>(), "spline", spline);
         Set(Add<ParticleSystem>("Dust", null).gameObject.AddComponent<SlowParticlesController>(), "character", character);
         Set(Obj("Whale", null, Place(Index('J'))).AddComponent<StartPS>(), "mainChar", character, "radius", 6f, "psPrefab", Effect("WhalePS"));

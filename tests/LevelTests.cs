@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Gamelogic.Grids;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// A level loaded from the menu through the manager, the fox run by the arrows at the course's corners.
+/// </summary>
+public abstract class LevelTest : GameTest
+{
+    protected Gameplay game;
+    protected Character fox;
+
+    protected void Load(int level)
+    {
+        Frames(3);
+        Manager.LoadLevel(level);
+        for (int i = 0; (game = Find<Gameplay>()) == null; i++) { Assert.True(i < 300); Frames(); }
+        fox = game.character;
+        Frames();
+    }
+
+    /// <summary>Runs until the condition holds, pressing the arrow of the first `turns` corners as the fox enters each.</summary>
+    protected void Run(Func<bool> until, int turns = 99)
+    {
+        var last = new FlatHexPoint(int.MinValue, 0);
+        for (int i = 0; ; i++)
+        {
+            if (fox.currentCellPoint != last && LevelScene.Corners.Keys.Take(turns).Contains(fox.currentCellPoint))
+                Input.Press(LevelScene.Corners[fox.currentCellPoint]);
+            last = fox.currentCellPoint;
+            if (until()) return;
+            Assert.True(i < 2000, "never came");
+            Frames();
+        }
+    }
+
+    protected void RunTo(FlatHexPoint p) => Run(() => fox.currentCellPoint == p);
+
+    /// <summary>The next cell the fox reaches, without pressing.</summary>
+    protected FlatHexPoint Next()
+    {
+        var p = fox.currentCellPoint;
+        Run(() => fox.currentCellPoint != p, 0);
+        return fox.currentCellPoint;
+    }
+
+    protected FlatHexPoint Point<T>(int n = 0) where T : Component => game.field.Grid.WhereCell(c => c.GetComponent<T>() != null).ElementAt(n);
+    protected FlatHexPoint Corner(int n) => LevelScene.Corners.Keys.ElementAt(n);
+    protected float Cells(FlatHexPoint a, FlatHexPoint b) => (game.field.Grid[a].transform.position - game.field.Grid[b].transform.position).magnitude / 2;
+    protected List<Turn> Queued => Host.Get<List<Turn>>(fox, "nextDirections");
+    protected static IDictionary<string, object> Last(string e) => Analytics.Events.Last(x => x.Key == e).Value;
+    protected static string TextOf(string name) => GameObject.Find(name).GetComponent<Text>().text;
+}
+
+public class LevelTests : LevelTest
+{
+    [Fact]
+    public void TheFoxRunsAndTurnsAtOnceOrQueuedWithTheCameraFollowing()
+    {
+        Load(1);
+        Run(() => fox.currentCellPoint == Corner(0), 0);
+        Input.Press(KeyCode.LeftArrow);
+        Frames();
+        Assert.Empty(Queued);
+        var left = Next();
+        Assert.Equal(1, Cells(Corner(0), left), 2);
+        // Past the middle of the cell the touch on the right half waits for the corner.
+        Run(() => Host.Get<float>(fox, "currentDistance") > 1.2f, 0);
+        Input.SetTouches(new Touch { position = new Vector2(900, 960), phase = TouchPhase.Began });
+        Frames();
+        Assert.Single(Queued);
+        Assert.Equal(Corner(1), Next());
+        Assert.Equal(Point<ReviveCell>(), Next());
+        Assert.False(game.IsGamePaused());
+
+        Assert.InRange((Camera.main.transform.position - fox.transform.position).magnitude, 7.4f, 7.6f);
+        Assert.InRange(game.GetLevelPercent(), 10, 20);
+        Assert.InRange(game.levelTime, 2, 3);
+        Assert.Contains(GUI.Labels, l => l.EndsWith(" ms (60 fps)"));
+    }
+
+    [Fact]
+    public void EachCellDoesItsWork()
+    {
+        Load(1);
+        var sounds = fox.foxSounds;
+        int Active(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
+        RunTo(Point<ReviveCell>());
+        Assert.Equal(ReviveState.Revive, fox.reviveCount);
+        Assert.Equal(fox.currentCellPoint, fox.lastRevivePoint);
+        Assert.True(Host.Get<AudioSource>(sounds, "taDam").isPlaying);
+        Assert.Equal(1, Active("saveCheckpointPS"));
+        Next();
+        Assert.Equal(3, game.gold);
+        Assert.Equal(3, Active("bonusPS"));
+
+        var jump = Point<JumpCell>();
+        RunTo(jump);
+        Run(fox.IsJumping);
+        Assert.Equal(3, fox.jumpLength);
+        Assert.Equal(3, Cells(jump, Next()), 2);
+        Next();
+        Assert.Equal(3, fox.speedModifier);
+        Assert.True(fox.GetComponentInChildren<ParticleTrailEmitter>().CharacterMode);
+
+        RunTo(Point<MovingJumpCell>());
+        Run(fox.IsJumping);
+        Assert.True(Host.Get<bool>(fox, "isInMovementJump"));
+        var moving = Next();
+        Assert.Equal(Point<MovingCell>(), moving);
+        var place = game.field.Grid[moving].transform.position;
+        Run(fox.IsJumping);
+        Assert.NotEqual(place, game.field.Grid[moving].transform.position);
+        Assert.Equal(3, Cells(moving, Next()), 0);
+
+        RunTo(Point<ShiftGravityCell>());
+        Run(fox.IsJumping);
+        var heights = new List<float>();
+        Run(() => { heights.Add(fox.transform.position.y); return !fox.IsJumping(); }, 0);
+        Assert.All(heights, y => Assert.Equal(1, y, 3));
+        Assert.Equal(3, Cells(Point<ShiftGravityCell>(), fox.currentCellPoint), 2);
+
+        RunTo(Point<SlipperyCell>());
+        Frames(15);
+        Assert.True(fox.GetComponentInChildren<Animator>().GetBool("isSlide"));
+        Assert.True(Host.Get<AudioSource>(sounds, "ice").isPlaying);
+        RunTo(Point<SwampCell>(1));
+        var sink = fox.transform.position.y;
+        Next();
+        Assert.True(fox.transform.position.y < sink && sink < 1);
+        Assert.False(Host.Get<AudioSource>(sounds, "ice").isPlaying);
+
+        var heading = fox.movingDirectionVector;
+        RunTo(Point<RotateCell>());
+        Frames();
+        Assert.Equal(-0.5f, Vector3.Dot(heading, fox.movingDirectionVector), 1);
+        RunTo(Point<SlowCell>());
+        Assert.Equal(-3, fox.speedModifier);
+
+        var teleport = Point<TeleportCell>();
+        RunTo(teleport);
+        Frames();
+        Assert.False(fox.GetComponentInChildren<Renderer>().enabled);
+        Assert.Equal(4, Cells(teleport, Next()), 2);
+        Assert.True(fox.GetComponentInChildren<Renderer>().enabled);
+        Assert.False(game.IsGamePaused());
+    }
+
+    [Fact]
+    public void DeathShowsTheGameOverScreenAndTheRestartCountsAnAttempt()
+    {
+        Load(1);
+        Run(game.IsGamePaused, 0);
+        Assert.Equal(Corner(0), fox.currentCellPoint);
+        var over = Find<GameOverScreen>();
+        var percent = (int)Last("playerDied")["progress"];
+        Assert.InRange(percent, 5, 10);
+        Assert.Equal(percent + "%", over.percentText.text);
+        Assert.Equal("Attempt 1", over.attempt.text);
+        Assert.Equal("Record " + percent + "%", over.record.text);
+        Assert.False(over.rewindEnabled);
+        var save = Manager.GetSave();
+        Assert.Equal(percent, save.levelsData[1].passed);
+        Assert.True(save.steps > 0);
+        Assert.Equal(0, save.stepsWithoutCrash);
+
+        over.Restart();
+        Seconds(1.1f);
+        Host.Send("GameOverScreen", "Disappeared");
+        Assert.Null(Find<GameOverScreen>());
+        Run(game.IsGamePaused, 1);
+        Assert.Equal(Corner(1), fox.currentCellPoint);
+        var d = Corner(1) - Corner(0);
+        Assert.True(game.field[Corner(1).MoveBy(new FlatHexPoint(d.X / 2, d.Y / 2))].HasFeature<HoleCell>());
+        Assert.Equal("Attempt 2", over.attempt.text);
+        Assert.Equal("Record " + over.percentText.text, over.record.text);
+    }
+
+    [Fact]
+    public void FinishFillsItsScreenAndSavesTheLevelWithTheNextOneOpen()
+    {
+        Load(1);
+        Run(game.IsGamePaused);
+        Assert.Equal(game.field.FinishCellPoint, fox.currentCellPoint);
+        var finish = Find<FinishScreen>();
+        Assert.Equal(new[] { "4", "4", "4", "0:16", "0:16", "0:30" },
+            new[] { finish.dropsGot, finish.dropsBest, finish.dropsNeeded, finish.clockGot, finish.clockBest, finish.clockNeeded }.Select(t => t.text));
+        Assert.True(finish.dropsEnabled.gameObject.activeSelf && finish.clockEnabled.gameObject.activeSelf && finish.next.gameObject.activeSelf);
+        Assert.False(finish.dropsDisabled.gameObject.activeSelf || finish.clockDisabled.gameObject.activeSelf);
+        Assert.Equal(4, Last("levelCompleted")["drops"]);
+
+        Rerun();
+        var level = Manager.GetSave().levelsData[1];
+        Assert.True(level.dropGot && level.clockGot && level.passed == 100 && level.drops == 4);
+        Assert.Equal(16.4f, level.time, 1);
+        Assert.False(Manager.GetSave().levelsData[2].locked);
+    }
+
+    [Fact]
+    public void RewindGoesBackToTheCheckpointWithItsDropsAndTime()
+    {
+        Load(1);
+        Run(game.IsGamePaused, 2);
+        Assert.Equal(3, game.gold);
+        var over = Find<GameOverScreen>();
+        Assert.True(over.rewindEnabled);
+        over.Rewind();
+        Seconds(1.1f);
+        Host.Send("GameOverScreen", "Disappeared");
+
+        Assert.Equal(Point<ReviveCell>(), fox.currentCellPoint);
+        Assert.Equal(2, game.gold);
+        Assert.Equal(fox.lastReviveTime, game.levelTime);
+        Assert.Equal(ReviveState.Revived, fox.reviveCount);
+        Run(() => game.gold == 3, 0);
+        Run(game.IsGamePaused, 0);
+        Assert.False(Find<GameOverScreen>().rewindEnabled);
+        Assert.Equal("easy", Last("playerDied")["difficulty"]);
+    }
+
+    [Fact]
+    public void RestartResetsTheFoxAndEveryPartOfTheLevel()
+    {
+        Load(0);
+        var sky = Find<SkyRotator>().transform;
+        var sun = Find<LightTweaker>().GetComponent<Light>();
+        var sunStrength = sun.shadowStrength;
+        var colors = Host.Get<List<Material>>(Find<MaterialColorSwitcher>(), "matList")[0];
+        var tree = Find<MaterialChanger>().GetComponentInChildren<Renderer>();
+        var winter = tree.sharedMaterial;
+        Assert.Equal("Winter", winter.name);
+        Run(() => fox.tutorialSpeedMP == 0);
+        Find<TutorialCircle>().Disappear();
+        Run(() => GameObject.Find("WhalePS") != null);
+        var whale = GameObject.Find("WhalePS");
+        Frames(5);
+        Assert.Same(whale, GameObject.Find("WhalePS"));
+        Assert.NotEqual(Quaternion.identity, sky.rotation);
+        tree.sharedMaterial = Find<MaterialChanger>().materialPairs[0].oldMat;
+
+        Manager.RestartLevel();
+        Assert.Equal(game.field.StartCellPoint, fox.currentCellPoint);
+        Assert.Equal(0, game.gold + game.levelTime);
+        Assert.Equal(Quaternion.identity, sky.rotation);
+        Assert.Equal(sunStrength, sun.shadowStrength);
+        Assert.Equal(new Color(0, 0, 0, 0), colors.GetColor("_MidColor"));
+        Assert.Same(winter, tree.sharedMaterial);
+        Assert.Equal(2, Manager.GetSave().levelsData[0].starts);
+        Run(() => fox.tutorialSpeedMP == 0);
+        Find<TutorialCircle>().Disappear();
+        Run(() => GameObject.Find("WhalePS") != whale);
+    }
+
+    [Fact]
+    public void PauseOpensOnEscapeAndResumeGoesOn()
+    {
+        Load(1);
+        Frames(30);
+        Input.Press(KeyCode.Escape);
+        Frames();
+        var pause = Find<Pause>();
+        Assert.True(game.IsGamePaused());
+        Assert.Equal("Attempt 1", pause.attempt.text);
+        var at = fox.transform.position;
+        var time = game.levelTime;
+        Frames(30);
+        Assert.Equal(at, fox.transform.position);
+        Assert.Equal(time, game.levelTime);
+
+        Input.Press(KeyCode.Escape);
+        Frames();
+        Host.Send("Pause", "Disappeared");
+        Assert.Null(Find<Pause>());
+        Frames(10);
+        Assert.NotEqual(at, fox.transform.position);
+        Assert.True(game.levelTime > time);
+    }
+
+    [Fact]
+    public void TutorialSlowsTheFoxForTheCircleThenShowsItsHints()
+    {
+        Load(0);
+        Run(() => fox.isTutorialSlowActive);
+        Assert.False(fox.isInputEnabled);
+        Assert.Equal("Base Layer.TutorialCircle", Find<TutorialCircle>().GetComponent<Animator>().state);
+        Run(() => fox.tutorialSpeedMP == 0, 0);
+        Assert.Equal("Tap to turn", TextOf("TUT_TURN"));
+        Assert.Equal(Corner(0), fox.currentCellPoint);
+        var at = fox.transform.position;
+        Input.Press(KeyCode.RightArrow);
+        Frames(10);
+        Assert.Equal(at, fox.transform.position);
+        Assert.Empty(Queued);
+
+        Find<TutorialCircle>().Disappear();
+        Assert.Null(GameObject.Find("TUT_TURN"));
+        Assert.Equal(1, Cells(Corner(0), Next()), 2);
+        // The hole ahead of the next corner turns the fox by itself.
+        Run(() => fox.currentCellPoint == Point<ReviveCell>(), 0);
+        Run(() => GameObject.Find("TUT_JUMP") != null, 0);
+        Frames();
+        Assert.Equal("Jump over gaps", TextOf("TUT_JUMP"));
+        Seconds(1.1f);
+        Assert.Null(GameObject.Find("TUT_JUMP"));
+        Assert.False(game.IsGamePaused());
+    }
+}
