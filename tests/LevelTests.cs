@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gamelogic.Grids;
+using GooglePlayGames;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
@@ -124,6 +126,8 @@ public class LevelTests : LevelTest
         Run(() => { heights.Add(fox.transform.position.y); return !fox.IsJumping(); }, 0);
         Assert.All(heights, y => Assert.Equal(1, y, 3));
         Assert.Equal(3, Cells(Point<ShiftGravityCell>(), fox.currentCellPoint), 2);
+        // Four jumps: the jump cell, on and off the moving cell, the shift-gravity cell.
+        Assert.Equal(4, Manager.GetSave().jumps);
 
         RunTo(Point<SlipperyCell>());
         Frames(15);
@@ -152,8 +156,9 @@ public class LevelTests : LevelTest
     }
 
     [Fact]
-    public void DeathShowsTheGameOverScreenAndTheRestartCountsAnAttempt()
+    public void DeathShowsTheGameOverScreenWhoseRestartCountsAnAttemptAndSpendsEnergyOrOpensItsPanel()
     {
+        int ads = Ads.interstitialsShown;
         Load(1);
         Run(game.IsGamePaused, 0);
         Assert.Equal(Corner(0), fox.currentCellPoint);
@@ -168,10 +173,15 @@ public class LevelTests : LevelTest
         Assert.Equal(percent, save.levelsData[1].passed);
         Assert.True(save.steps > 0);
         Assert.Equal(0, save.stepsWithoutCrash);
+        int steps = save.steps;
+        Assert.Equal(steps, save.stepsWithoutCrashMax);
+        Assert.Equal(ads + 1, Ads.interstitialsShown);
 
+        var energy = Manager.UpdateEnergy(0);
         over.Restart();
         Seconds(1.1f);
         Host.Send("GameOverScreen", "Disappeared");
+        Assert.Equal(energy - 1, Manager.UpdateEnergy(0), 2);
         Assert.Null(Find<GameOverScreen>());
         Run(game.IsGamePaused, 1);
         Assert.Equal(Corner(1), fox.currentCellPoint);
@@ -179,10 +189,29 @@ public class LevelTests : LevelTest
         Assert.True(game.field[Corner(1).MoveBy(new FlatHexPoint(d.X / 2, d.Y / 2))].HasFeature<HoleCell>());
         Assert.Equal("Attempt 2", over.attempt.text);
         Assert.Equal("Record " + over.percentText.text, over.record.text);
+        Assert.Equal(save.steps - steps, save.stepsWithoutCrashMax);
+        Assert.True(save.stepsWithoutCrashMax > steps);
+        Assert.Equal(ads + 2, Ads.interstitialsShown);
+
+        // With no energy left the restart opens the energy panel; Back leaves it; the menu button loads the menu.
+        while (Manager.UpdateEnergy(-1) != -1) { }
+        over.Restart();
+        Seconds(1.1f);
+        var panels = over.GetComponent<Animator>();
+        Assert.Equal("Base Layer.GameOverToEnergy", panels.state);
+        Assert.Equal(-1, panels.GetFloat("SpeedMultiplier"));
+        over.BackButton();
+        Assert.Equal(1, panels.GetFloat("SpeedMultiplier"));
+        Assert.False(Host.Get<bool>(over, "inEnergy"));
+        over.LoadMM();
+        Host.Send("GameOverScreen", "Disappeared");
+        Frames();
+        Assert.NotNull(Find<MainMenu>());
+        Assert.Equal(2, save.levelsData[1].starts);
     }
 
     [Fact]
-    public void FinishFillsItsScreenAndSavesTheLevelWithTheNextOneOpen()
+    public void FinishFillsItsScreenSavesTheLevelAndItsButtonsRestartGoNextOrToTheMenu()
     {
         Load(1);
         Run(game.IsGamePaused);
@@ -193,6 +222,49 @@ public class LevelTests : LevelTest
         Assert.True(finish.dropsEnabled.gameObject.activeSelf && finish.clockEnabled.gameObject.activeSelf && finish.next.gameObject.activeSelf);
         Assert.False(finish.dropsDisabled.gameObject.activeSelf || finish.clockDisabled.gameObject.activeSelf);
         Assert.Equal(4, Last("levelCompleted")["drops"]);
+
+        var screen = finish.GetComponent<Animator>();
+        Frames();
+        Host.Send("FinishScreen", "Appeared");
+        Assert.Equal(0, screen.speed);
+        finish.ShowLeaderboards();
+        var idle = Host.Get<SkeletonGraphic>(finish, "fox").AnimationState.GetCurrent(0);
+        finish.OnFoxTapped();
+        Assert.InRange(idle.Time, 1.5f, 4f);
+        finish.FB();
+        Frames(2);
+        Assert.Equal("Base Layer.FinishScreenNoFB", screen.state);
+        Assert.Equal("sharing", Host.Get<SkeletonGraphic>(finish, "fox").AnimationState.GetCurrent(0).Animation.Name);
+        Host.Send("FinishScreen", "Appeared");
+        finish.Restart();
+        Host.Send("FinishScreen", "Disappeared");
+        Assert.Equal(game.field.StartCellPoint, fox.currentCellPoint);
+        Assert.Equal(2, Manager.GetSave().levelsData[1].starts);
+
+        // Next, and the main menu, leave once the rate popup is answered (not due again for three days).
+        Run(game.IsGamePaused);
+        Host.Send("FinishScreen", "Appeared");
+        finish.LoadNext();
+        Assert.Equal(0, screen.speed);
+        Frames();
+        Assert.Equal(1, screen.speed);
+        Host.Send("FinishScreen", "Disappeared");
+        Frames();
+        Assert.NotNull(Find<LoadingScreen>());
+        Assert.Equal(2, Manager.LevelId);
+        Seconds(2.1f);
+        game = Find<Gameplay>();
+        fox = game.character;
+        Run(game.IsGamePaused);
+        Frames();
+        Host.Send("FinishScreen", "Appeared");
+        Find<FinishScreen>().LoadMM();
+        Assert.Equal(1, Find<FinishScreen>().GetComponent<Animator>().speed);
+        Assert.Single(Analytics.Events, e => e.Key == "ratePopupShown");
+        Host.Send("FinishScreen", "Disappeared");
+        Frames();
+        Find<MainMenu>().ShowAchievements();
+        Assert.Equal(new[] { "leaderboards", "achievements" }, PlayGamesPlatform.Instance.calls.Where(c => c.EndsWith("s")));
 
         Rerun();
         var level = Manager.GetSave().levelsData[1];
@@ -209,9 +281,11 @@ public class LevelTests : LevelTest
         Assert.Equal(3, game.gold);
         var over = Find<GameOverScreen>();
         Assert.True(over.rewindEnabled);
+        var energy = Manager.UpdateEnergy(0);
         over.Rewind();
         Seconds(1.1f);
         Host.Send("GameOverScreen", "Disappeared");
+        Assert.Equal(energy - 1, Manager.UpdateEnergy(0), 2);
 
         Assert.Equal(Point<ReviveCell>(), fox.currentCellPoint);
         Assert.Equal(2, game.gold);
@@ -254,6 +328,53 @@ public class LevelTests : LevelTest
         Run(() => fox.tutorialSpeedMP == 0);
         Find<TutorialCircle>().Disappear();
         Run(() => GameObject.Find("WhalePS") != whale);
+    }
+
+    [Fact]
+    public void SceneComponentsEachDoTheirWorkAsTheFoxRuns()
+    {
+        Load(1);
+        var sun = Find<LightTweaker>().GetComponent<Light>();
+        var shadow = sun.shadowStrength;
+        var fire = Find<LightFire>().GetComponentInChildren<Light>();
+        var shot = Find<SoundCollider>().GetComponent<AudioSource>();
+        var title = Find<Title>().GetComponent<Animator>();
+        var spin = Find<Spinner>().transform;
+        var dust = Find<SlowParticlesController>().GetComponent<ParticleSystem>();
+        Assert.True(fire.intensity < 0.1f);
+        Host.Send("Title", "Appeared");
+        Input.SetTouches(new Touch { deltaPosition = new Vector2(-50, 0), phase = TouchPhase.Moved });
+        Frames(10);
+        Assert.Equal(0, title.speed);
+        var turned = spin.eulerAngles.y;
+        Assert.NotEqual(0, turned);
+        Assert.Equal(Quaternion.identity, spin.GetChild(0).rotation);
+        Assert.True(Find<SplineAnimatorGravity>().GetComponent<Rigidbody>().velocity.y < 0);
+        var spring = GameObject.Find("Spring").GetComponent<Animator>();
+        spring.SetBool("TakeOff", true);
+        Host.Send("SpringTop", "ResetAnimState");
+        Assert.False(spring.GetBool("TakeOff"));
+
+        Run(() => shot.isPlaying, 2);
+        Assert.Equal(ReviveState.Revive, fox.reviveCount);
+        Run(game.IsGamePaused, 2);
+        Assert.False(shot.isPlaying);
+        Assert.Equal(shadow + 0.7f, sun.shadowStrength, 3);
+        Assert.Equal(330, sun.transform.eulerAngles.x, 1);
+        Assert.Equal(Color.white, Host.Get<List<Material>>(Find<MaterialColorSwitcher>(), "matList")[0].GetColor("_MidColor"));
+        Assert.InRange(fire.intensity, 0.98f, 1.02f);
+        Assert.Equal(game.levelTime, Find<Rotator>().transform.localEulerAngles.y, 1);
+        Assert.Equal(0.5f * Mathf.Sin(game.levelTime), Find<YAnimator>().transform.position.y, 1);
+        Assert.Equal(game.pathSpline.GetPositionOnSpline(0.05f * game.levelTime), Find<SplineAnimator>().transform.position);
+        Assert.NotEqual(turned, spin.eulerAngles.y);
+        // Ten units away the dust emits 1.5 less a seventh.
+        dust.transform.position = fox.transform.position + new Vector3(10, 0, 0);
+        Frames();
+        Assert.Equal(1.5f * 6 / 7, dust.emission.rate.constant, 3);
+        Assert.Equal(1, title.speed);
+        Host.Send("Title", "Finished");
+        Frames();
+        Assert.Null(GameObject.Find("Title"));
     }
 
     [Fact]
