@@ -363,7 +363,7 @@ public class LevelTests : LevelTest
         Assert.Equal(330, sun.transform.eulerAngles.x, 1);
         Assert.Equal(Color.white, Host.Get<List<Material>>(Find<MaterialColorSwitcher>(), "matList")[0].GetColor("_MidColor"));
         Assert.InRange(fire.intensity, 0.98f, 1.02f);
-        Assert.Equal(game.levelTime, Find<Rotator>().transform.localEulerAngles.y, 1);
+        Assert.Equal(game.levelTime, Find<Rotator>().transform.localRotation.eulerAngles.y, 1);
         Assert.Equal(0.5f * Mathf.Sin(game.levelTime), Find<YAnimator>().transform.position.y, 1);
         Assert.Equal(game.pathSpline.GetPositionOnSpline(0.05f * game.levelTime), Find<SplineAnimator>().transform.position);
         Assert.NotEqual(turned, spin.eulerAngles.y);

@@ -101,11 +101,8 @@ namespace UnityEngine
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
@@ -140,7 +137,7 @@ namespace UnityEngine
         public float mass = 1;
         public Vector3 velocity;
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => force += f;
+        public void AddForce(Vector3 f) => force += f;
     }
 
     public class Collider : Component

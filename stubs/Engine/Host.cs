@@ -112,8 +112,7 @@ namespace UnityEngine
             Phase("OnGUI");
             foreach (var d in destroys.Where(d => d.at == 0).ToList()) { destroys.Remove(d); DestroyNow(d.obj); }
             foreach (var op in loads.ToList())
-                if (op.allowSceneActivation) { loads.Remove(op); Load(op.sceneName); op.isDone = true; op.progress = 1; }
-                else op.progress = 0.9f;
+                if (op.allowSceneActivation) { loads.Remove(op); Load(op.sceneName); op.isDone = true; }
             Input.EndFrame();
         }
 
@@ -393,7 +392,6 @@ namespace UnityEngine
     {
         internal string sceneName;
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
     }
 }

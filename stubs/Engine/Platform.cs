@@ -57,7 +57,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen
@@ -67,7 +66,7 @@ namespace UnityEngine
         public static int height => currentResolution.height;
         public static ScreenOrientation orientation { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 60) =>
-            currentResolution = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate };
+            currentResolution = new Resolution { width = width, height = height };
     }
 
     public static class Application
