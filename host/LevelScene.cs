@@ -237,7 +237,8 @@ public static class LevelScene
         var comet = Obj("Comet", null, Place(1) + new Vector3(0, 5, 0));
         comet.AddComponent<Rigidbody>().velocity = new Vector3(0, 0, 1.4f);
         Set(comet.AddComponent<SplineAnimatorGravity>(), "spline", spline);
-        Set(Add<ParticleSystem>("Dust", null).gameObject.AddComponent<SlowParticlesController>(), "character", character);
+        // By the moving jump, farther than its 26.5 units from the start and the finish: it thickens as the fox comes and thins out as it goes on.
+        Set(Obj("Dust", null, Place(Index('M'))).AddComponent<ParticleSystem>().gameObject.AddComponent<SlowParticlesController>(), "character", character);
         Set(Obj("Whale", null, Place(Index('J'))).AddComponent<StartPS>(), "mainChar", character, "radius", 6f, "psPrefab", Effect("WhalePS"));
         var title = Add<Animator>("Title", null).gameObject.AddComponent<Title>();
         title.textField = Add<Text>("Text", title.transform);

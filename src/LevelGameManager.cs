@@ -220,7 +220,8 @@ public class LevelGameManager : BaseGameManager<LevelGameManager>
 			MNRateUsPopup.Show(GetString("RATE_TITLE"), GetString("RATE_MESSAGE"), result => answer.Done(true, result));
 			yield return new WaitForPromise<MNDialogResult>(answer);
 			GameAnalytics.RatePopupClosed(answer.Result);
-			save.ratePopupRemindTime = DateTime.Now.AddDays(kRatePopupRemindDays);
+			// Only REMIND asks again later; after RATED or DECLINED the popup is not shown again.
+			save.ratePopupRemindTime = answer.Result == MNDialogResult.REMIND ? DateTime.Now.AddDays(kRatePopupRemindDays) : DateTime.MaxValue;
 			SetSave(save, false);
 		}
 		callback();

@@ -28,7 +28,7 @@ public class Planet : MonoBehaviour {
     clockIcon.SetActive(clock);
     dropIcon.SetActive(drop);
     percentText.text = percentPassed.ToString() + "%";
-    // The unlock video button; MainMenu enables it only while a video is ready.
-    unlockButton.SetActive(unlockEnabled);
+    // The unlock video button, on a locked planet only; MainMenu enables it only while a video is ready.
+    unlockButton.SetActive(unlockEnabled && isLocked);
   }
 }

@@ -222,6 +222,8 @@ public class LevelTests : LevelTest
         Assert.True(finish.dropsEnabled.gameObject.activeSelf && finish.clockEnabled.gameObject.activeSelf && finish.next.gameObject.activeSelf);
         Assert.False(finish.dropsDisabled.gameObject.activeSelf || finish.clockDisabled.gameObject.activeSelf);
         Assert.Equal(4, Last("levelCompleted")["drops"]);
+        // Far past the dust, it emits none again.
+        Assert.Equal(0, Find<SlowParticlesController>().GetComponent<ParticleSystem>().emission.rate.constant);
 
         var screen = finish.GetComponent<Animator>();
         Frames();
@@ -342,6 +344,7 @@ public class LevelTests : LevelTest
         var spin = Find<Spinner>().transform;
         var dust = Find<SlowParticlesController>().GetComponent<ParticleSystem>();
         Assert.True(fire.intensity < 0.1f);
+        float dustAtStart = dust.emission.rate.constant;
         Host.Send("Title", "Appeared");
         Input.SetTouches(new Touch { deltaPosition = new Vector2(-50, 0), phase = TouchPhase.Moved });
         Frames(10);
@@ -367,10 +370,11 @@ public class LevelTests : LevelTest
         Assert.Equal(0.5f * Mathf.Sin(game.levelTime), Find<YAnimator>().transform.position.y, 1);
         Assert.Equal(game.pathSpline.GetPositionOnSpline(0.05f * game.levelTime), Find<SplineAnimator>().transform.position);
         Assert.NotEqual(turned, spin.eulerAngles.y);
-        // Ten units away the dust emits 1.5 less a seventh.
-        dust.transform.position = fox.transform.position + new Vector3(10, 0, 0);
+        // The dust by the course, none at the start, emits more as the fox comes nearer.
+        Assert.Equal(0, dustAtStart);
         Frames();
-        Assert.Equal(1.5f * 6 / 7, dust.emission.rate.constant, 3);
+        Assert.InRange(dust.emission.rate.constant, 0.5f, 1.5f);
+        Assert.Equal(1.5f * (1 - (dust.transform.position - fox.transform.position).sqrMagnitude / 700), dust.emission.rate.constant, 3);
         Assert.Equal(1, title.speed);
         Host.Send("Title", "Finished");
         Frames();

@@ -180,7 +180,18 @@ public class ManagerTests : GameTest
         Assert.Equal(2, calls);
         Assert.Equal(new[] { "ratePopupShown", "ratePopupClosed" }, EventNames.Where(e => e.StartsWith("ratePopup")));
         Assert.Equal("RATED", LastEvent("ratePopupClosed")["result"]);
-        Assert.True(save.ratePopupRemindTime > DateTime.Now);
+
+        // Only REMIND asks again, in three days; after RATED or DECLINED it is not shown again.
+        foreach (var answer in new[] { MNDialogResult.RATED, MNDialogResult.DECLINED, MNDialogResult.REMIND })
+        {
+            MNRateUsPopup.answer = answer;
+            Manager.ShowRatePopup(() => calls++);
+            Frames(2);
+            Assert.Equal(answer != MNDialogResult.REMIND, save.ratePopupRemindTime > DateTime.Now.AddYears(100));
+            save.ratePopupRemindTime = DateTime.Now.AddSeconds(-1);
+        }
+        Assert.Equal("REMIND", LastEvent("ratePopupClosed")["result"]);
+        Assert.Equal(3, EventNames.Count(e => e == "ratePopupShown"));
     }
 
     [Fact]

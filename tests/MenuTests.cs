@@ -37,10 +37,16 @@ public class MenuTests : GameTest
         Assert.Equal(Manager.GetString("PERS_3"), Field<Text>("currentPersTitle").text);
         Assert.True(GameObject.Find("Planet3").transform.Find("lockIcon").gameObject.activeSelf);
         Assert.Equal(0.5f, gradient.color.r, 2);
+        // Level 1 passed: planet 3 offers its unlock video while it is locked, and no longer once open.
+        var unlock = GameObject.Find("Planet3").transform.Find("unlockButton").gameObject;
+        Manager.GetSave().levelsData[1].passed = 100;
+        Frames(2);
+        Assert.True(unlock.activeSelf);
 
         Manager.GetSave().levelsData[3].locked = false;
         Frames(2);
         Assert.False(GameObject.Find("Planet3").transform.Find("lockIcon").gameObject.activeSelf);
+        Assert.False(unlock.activeSelf);
         Assert.InRange(gradient.color.r, 0.95f, 1f);
     }
 
