@@ -25,9 +25,11 @@ public class ManagerTests : GameTest
         // Back to what the host starts with.
         Billing.paid = false;
         Ads.videoResult = AdResult.Finished;
+        Ads.videoReady = true;
         MNRateUsPopup.answer = MNDialogResult.REMIND;
-        FacebookService.shareSucceeds = true;
+        FacebookService.shareSucceeds = FacebookService.loginSucceeds = true;
         PlayGamesPlatform.pickedSavedGame = SaveSystem.backupSaveFilename;
+        PlayGamesPlatform.signInSucceeds = true;
         base.Dispose();
     }
 
@@ -159,6 +161,14 @@ public class ManagerTests : GameTest
         menu.ShowUnlockVideo(6);
         Frames(2);
         Assert.True(save.levelsData[6].locked);
+
+        // With no video ready the menu shows it offline, and one shown anyway fails.
+        Ads.videoResult = AdResult.Finished;
+        Ads.videoReady = false;
+        menu.ShowUnlockVideo(6);
+        Frames(2);
+        Assert.True(save.levelsData[6].locked);
+        Assert.True(Host.Get<Image>(menu, "offlineVideo").gameObject.activeSelf);
     }
 
     [Fact]
@@ -198,10 +208,20 @@ public class ManagerTests : GameTest
     public void FacebookLogsInSharesAndLogsOut()
     {
         Frames(3);
+        FacebookService.loginSucceeds = false;
+        Manager.StartCoroutine(Manager.LoginFB());
+        Frames(2);
+        Assert.False(Manager.IsFBLoggedIn());
+        Assert.Equal(false, LastEvent("loginToFacebook")["Success"]);
+        FacebookService.loginSucceeds = true;
         Manager.StartCoroutine(Manager.LoginFB());
         Frames(2);
         Assert.True(Manager.IsFBLoggedIn());
         Assert.Equal(true, LastEvent("loginToFacebook")["Success"]);
+        // The login holds for the next run over the same data.
+        Rerun();
+        Frames(3);
+        Assert.True(Manager.IsFBLoggedIn());
 
         IEnumerator share = Manager.TapFBInFinalScreen(3, 5, "0:42");
         Manager.StartCoroutine(share);
@@ -251,6 +271,18 @@ public class ManagerTests : GameTest
         Frames(10);
         Assert.Equal(new[] { "open SaveGP", "read SaveGP" }, PlayGamesPlatform.Instance.calls);
         Assert.Equal(7, Manager.GetSave().jumps);
+
+        // Signed out, the start reads no cloud save and a forced save sends none.
+        PlayGamesPlatform.signInSucceeds = false;
+        Rerun();
+        Frames(10);
+        save = Manager.GetSave();
+        save.jumps = 8;
+        Manager.SetSave(save, true);
+        Frames(3);
+        Assert.False(Social.localUser.authenticated);
+        Assert.Empty(PlayGamesPlatform.Instance.calls);
+        Assert.Equal(7, Cloud("SaveGP").jumps);
     }
 
     [Fact]

@@ -12,6 +12,7 @@ public static class Ads
     public static int interstitialsShown;
 
     public static bool IsVideoReady() => videoReady;
-    public static void ShowVideo(Action<AdResult> onClosed) => Host.Post(() => onClosed(videoResult));
+    /// <summary>A video that is not loaded ends Failed.</summary>
+    public static void ShowVideo(Action<AdResult> onClosed) => Host.Post(() => onClosed(videoReady ? videoResult : AdResult.Failed));
     public static void ShowInterstitial() => interstitialsShown++;
 }

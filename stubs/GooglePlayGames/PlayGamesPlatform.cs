@@ -12,6 +12,8 @@ namespace GooglePlayGames
     {
         // The saved game that the player picks in the select UI; null: the player backs out.
         public static string pickedSavedGame = "SaveBackup";
+        // Whether the sign-in goes through; the host chooses it.
+        public static bool signInSucceeds = true;
 
         public static PlayGamesPlatform Instance { get; private set; }
 
@@ -31,7 +33,7 @@ namespace GooglePlayGames
             return Instance;
         }
 
-        public void Authenticate(Action<bool> callback) => Host.Post(() => callback(authenticated = true));
+        public void Authenticate(Action<bool> callback) => Host.Post(() => callback(authenticated = signInSucceeds));
         public void ShowAchievementsUI() => calls.Add("achievements");
         public void ShowLeaderboardUI() => calls.Add("leaderboards");
     }
