@@ -219,9 +219,14 @@ public static class LevelScene
         Set(sound, "gameplay", gameplay, "shot", sound.gameObject.AddComponent<AudioSource>());
         var sun = Add<Light>("Sun", null);
         Set(sun.gameObject.AddComponent<LightTweaker>(), "light", sun, "character", character);
-        Add<Light>("FireLight", Obj("Fire", null).transform).transform.parent.gameObject.AddComponent<LightFire>();
+        var fire = Obj("Fire", null).transform;
+        Add<Light>("FireLight", fire);
+        Add<Light>("FireLight", fire);
+        fire.gameObject.AddComponent<LightFire>();
+        var tinted = new Material();
+        tinted.SetColor("_MidColor", new Color(1, 0, 0));
         Color[] from = { Color.black, Color.black, Color.black }, to = { Color.white, Color.white, Color.white };
-        Set(Obj("Colors", null).AddComponent<MaterialColorSwitcher>(), "matList", new[] { new Material() }, "colorFrom", from, "colorTo", to, "character", character);
+        Set(Obj("Colors", null).AddComponent<MaterialColorSwitcher>(), "matList", new[] { new Material(), tinted }, "colorFrom", from, "colorTo", to, "character", character);
         var changer = Obj("Trees", null).AddComponent<MaterialChanger>();
         var oldMat = new Material { name = "Summer" };
         Add<MeshRenderer>("Tree", changer.transform).sharedMaterial = oldMat;
@@ -243,6 +248,7 @@ public static class LevelScene
         var title = Add<Animator>("Title", null).gameObject.AddComponent<Title>();
         title.textField = Add<Text>("Text", title.transform);
         title.lifetime = 3;
+        title.GetComponent<Animator>().clip.length = 2;
         Set(Obj("FPS", null).AddComponent<FPSDisplay>(), "isEnabled", true);
         Add<ResetSpring>("SpringTop", Add<Animator>("Spring", null).transform);
         Add<Animator>("Switch", null).gameObject.AddComponent<Switcher>();

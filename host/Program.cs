@@ -78,7 +78,10 @@ public static class Program
                 GameObject.Find(w[1])?.GetComponent<SkeletonGraphic>()?.AnimationState.RaiseEvent(0, w[2]);
                 Host.Frame();
                 break;
-            case "picker": PlayGamesPlatform.pickedSavedGame = w[1] == "none" ? null : w[1]; break;
+            case "picker":
+                PlayGamesPlatform.offline = w[1] == "offline";
+                PlayGamesPlatform.pickedSavedGame = w[1] == "none" ? null : w[1];
+                break;
             case "rate": MNRateUsPopup.answer = Enum.Parse<MNDialogResult>(w[1]); break;
             case "video":
                 Ads.videoReady = w[1] != "none";
@@ -110,6 +113,8 @@ public static class Program
         var t = (GameObject.Find(name) ?? throw new ArgumentException("no " + name + " in the scene")).transform;
         string state = $"{name} at {t.position}, turned {t.eulerAngles}";
         if (t.GetComponent<ParticleSystem>() is ParticleSystem particles) state += ", emission " + particles.emission.rate.constant.ToString("F2");
+        if (t.GetComponent<Light>() is Light light) state += ", intensity " + light.intensity.ToString("F2");
+        if (t.GetComponent<Animator>() is Animator animator) state += ", animator speed " + animator.speed;
         if (t.GetComponent<AudioSource>() is AudioSource sound) state += sound.isPlaying ? ", playing" : ", silent";
         var shown = Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(c => c.gameObject.activeSelf).Select(c => c.name).ToList();
         Console.WriteLine(state + (shown.Count > 0 ? "; shows " + string.Join(", ", shown) : ""));

@@ -113,7 +113,7 @@ public class Character : MonoBehaviour
         isInputEnabled = true;
         ChangeCurrentCell(lastRevivePoint);
         Gamelogic.Grids.FlatHexPoint dir = new Gamelogic.Grids.FlatHexPoint((int)lastReviveDirection.x, (int)lastReviveDirection.y);
-        nextCellPoint = gameplay.field.StartCellPoint.MoveBy(dir);
+        nextCellPoint = lastRevivePoint.MoveBy(dir);
 
         currentDirection = dir;
 
@@ -363,9 +363,9 @@ public class Character : MonoBehaviour
             // get to new cell
             HexCell cell = gameplay.field[currentCellPoint];
             if (cell.HasFeature<SwampCell>()) {
-                // Sinking builds up for each frame spent in this branch on a swamp tile, and it
-                // resets to zero as soon as the tile is not a swamp.
-                sinkHeightDelta -= sinkSpeed * Time.deltaTime;
+                // Sinking builds up for each frame spent in this branch on a swamp tile, down to
+                // sinkMaxDepth, and it resets to zero as soon as the tile is not a swamp.
+                sinkHeightDelta = Mathf.Max(sinkHeightDelta - sinkSpeed * Time.deltaTime, sinkMaxDepth);
             }
             else {
                 sinkHeightDelta = 0;

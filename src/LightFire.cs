@@ -54,11 +54,9 @@ public class LightFire : MonoBehaviour
         float time = 0;
         while (time < period)
         {
+            time += Time.deltaTime;
             foreach (Light npl in pointLight)
             {
-                // Time advances once per light, so with several lights the fade-in ends after
-                // roughly period divided by the light count.
-                time += Time.deltaTime;
                 // Half-sine ramp from 0 to the max: at time 0 the sine term is -1, giving 0; at
                 // time equal to period it is +1, giving the full intensity.
                 npl.intensity = (Mathf.Sin(time / period * Mathf.PI - Mathf.PI / 2) + 1f) / 2f * maxIntensity[npl] + Random.Range(-1f, 1f) * 0.08f * npl.intensity;

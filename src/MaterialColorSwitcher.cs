@@ -14,9 +14,9 @@ public class MaterialColorSwitcher : MonoBehaviour {
   private List<Color> colorTo;
   [SerializeField]
   private Character character;
-  private Color initialColorMid;
-  private Color initialColorShadow;
-  private Color initialColorLight;
+  private Dictionary<Material, Color> initialColorMid = new Dictionary<Material, Color>();
+  private Dictionary<Material, Color> initialColorShadow = new Dictionary<Material, Color>();
+  private Dictionary<Material, Color> initialColorLight = new Dictionary<Material, Color>();
   private float time;
   private Vector3 prevPos;
   [SerializeField]
@@ -25,21 +25,20 @@ public class MaterialColorSwitcher : MonoBehaviour {
   void Start() {
     time = 0;
     prevPos = character.transform.position;
-    // Only the last material's colours are kept, and Restart and OnDestroy apply those to every
-    // material.
+    // Each material's own colours, for Restart and OnDestroy to put back.
     foreach (var m in matList) {
-      initialColorShadow = m.GetColor("_ColorMain");
-      initialColorMid = m.GetColor("_MidColor");
-      initialColorLight = m.GetColor("_SpecColor");
+      initialColorShadow[m] = m.GetColor("_ColorMain");
+      initialColorMid[m] = m.GetColor("_MidColor");
+      initialColorLight[m] = m.GetColor("_SpecColor");
     }
   }
 
   public void Restart() {
     time = 0;
     foreach (var m in matList) {
-      m.SetColor("_ColorMain", initialColorShadow);
-      m.SetColor("_MidColor", initialColorMid);
-      m.SetColor("_SpecColor", initialColorLight);
+      m.SetColor("_ColorMain", initialColorShadow[m]);
+      m.SetColor("_MidColor", initialColorMid[m]);
+      m.SetColor("_SpecColor", initialColorLight[m]);
     }
     prevPos = character.transform.position;
   }
@@ -70,9 +69,9 @@ public class MaterialColorSwitcher : MonoBehaviour {
   /// </summary>
   void OnDestroy() {
     foreach (var m in matList) {
-      m.SetColor("_ColorMain", initialColorShadow);
-      m.SetColor("_MidColor", initialColorMid);
-      m.SetColor("_SpecColor", initialColorLight);
+      m.SetColor("_ColorMain", initialColorShadow[m]);
+      m.SetColor("_MidColor", initialColorMid[m]);
+      m.SetColor("_SpecColor", initialColorLight[m]);
     }
   }
 }

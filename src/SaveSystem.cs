@@ -177,6 +177,12 @@ public class SaveSystem : MonoBehaviour
 				Debug.LogWarning("[SAVES] ReadBinaryData (status = " + readDataStatus + ")");
 
 				GameSave cloudSave = null;
+				// Before the game is loaded, the local copy is read only to compare with.
+				if (backupSave == null)
+				{
+					LoadSave();
+					isGameLoaded = false;
+				}
 				// The cloud copy is considered only if the read succeeded with non-empty data.
 				bool loadCloudSave = readDataStatus == SavedGameRequestStatus.Success && data != null && data.Length > 0;
 
@@ -243,8 +249,8 @@ public class SaveSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any outcome other than a selection reopens the picker, so the player must choose one. Up to
-	/// 5 slots are listed, deletion is allowed and creation is not.
+	/// Closing the picker reopens it, so the player must choose one; an error (offline, say) goes on
+	/// with the local save. Up to 5 slots are listed, deletion is allowed and creation is not.
 	/// </summary>
 	void ShowCloudSavesUI()
 	{
@@ -266,9 +272,13 @@ public class SaveSystem : MonoBehaviour
 					// still differs, the conflict path runs again.
 					OpenGPSave(game.Filename, SavedGameOpenedForLoad);
 				}
-				else
+				else if (status == SelectUIStatus.UserClosedUI)
 				{
 					ShowCloudSavesUI();
+				}
+				else if (!isGameLoaded)
+				{
+					LoadingCompleted(backupSave);
 				}
 			});
 	}

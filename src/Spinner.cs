@@ -33,6 +33,7 @@ public class Spinner : MonoBehaviour
 
 			//average speed
 			this.avgSpeed = Vector3.Lerp(this.avgSpeed, this.theSpeed, Time.deltaTime * 5f);
+			isDragging = true;
 		}
 		else
 		{

@@ -23,8 +23,8 @@ public class Title : MonoBehaviour
     private void Update()
     {
         currentPosition += Time.deltaTime;
-        float animationLength = GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).Length;
-        float animationTime = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
+        float animationLength = GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.length;
+        float animationTime = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime * animationLength;
 
         if ((lifetime - currentPosition) < (animationLength - animationTime))
         {

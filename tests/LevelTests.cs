@@ -133,10 +133,13 @@ public class LevelTests : LevelTest
         Frames(15);
         Assert.True(fox.GetComponentInChildren<Animator>().GetBool("isSlide"));
         Assert.True(Host.Get<AudioSource>(sounds, "ice").isPlaying);
+        // The swamps one after the other sink the fox down to its deepest.
+        Host.Set(fox, "sinkMaxDepth", -0.3f);
         RunTo(Point<SwampCell>(1));
         var sink = fox.transform.position.y;
         Next();
         Assert.True(fox.transform.position.y < sink && sink < 1);
+        Assert.Equal(0.7f, fox.transform.position.y, 3);
         Assert.False(Host.Get<AudioSource>(sounds, "ice").isPlaying);
 
         var heading = fox.movingDirectionVector;
@@ -306,7 +309,7 @@ public class LevelTests : LevelTest
         var sky = Find<SkyRotator>().transform;
         var sun = Find<LightTweaker>().GetComponent<Light>();
         var sunStrength = sun.shadowStrength;
-        var colors = Host.Get<List<Material>>(Find<MaterialColorSwitcher>(), "matList")[0];
+        var colors = Host.Get<List<Material>>(Find<MaterialColorSwitcher>(), "matList");
         var tree = Find<MaterialChanger>().GetComponentInChildren<Renderer>();
         var winter = tree.sharedMaterial;
         Assert.Equal("Winter", winter.name);
@@ -324,7 +327,9 @@ public class LevelTests : LevelTest
         Assert.Equal(0, game.gold + game.levelTime);
         Assert.Equal(Quaternion.identity, sky.rotation);
         Assert.Equal(sunStrength, sun.shadowStrength);
-        Assert.Equal(new Color(0, 0, 0, 0), colors.GetColor("_MidColor"));
+        // Each material gets its own starting colours back.
+        Assert.Equal(new Color(0, 0, 0, 0), colors[0].GetColor("_MidColor"));
+        Assert.Equal(new Color(1, 0, 0), colors[1].GetColor("_MidColor"));
         Assert.Same(winter, tree.sharedMaterial);
         Assert.Equal(2, Manager.GetSave().levelsData[0].starts);
         Run(() => fox.tutorialSpeedMP == 0);
@@ -346,19 +351,25 @@ public class LevelTests : LevelTest
         Assert.True(fire.intensity < 0.1f);
         float dustAtStart = dust.emission.rate.constant;
         Host.Send("Title", "Appeared");
+        title.normalizedTime = 0.25f;
         Input.SetTouches(new Touch { deltaPosition = new Vector2(-50, 0), phase = TouchPhase.Moved });
         Frames(10);
         Assert.Equal(0, title.speed);
+        // Two lights, and the fire fades in over its one second: a fifth of the way up the half-sine.
+        Assert.InRange(fire.intensity, 0.08f, 0.12f);
+        // Frozen on its clip's first quarter, the 2-second title resumes when 1.5 of its 3 seconds are left.
         var turned = spin.eulerAngles.y;
         Assert.NotEqual(0, turned);
-        Assert.Equal(Quaternion.identity, spin.GetChild(0).rotation);
+        Assert.Equal(Vector3.forward, spin.GetChild(0).rotation * Vector3.forward);
         Assert.True(Find<SplineAnimatorGravity>().GetComponent<Rigidbody>().velocity.y < 0);
         var spring = GameObject.Find("Spring").GetComponent<Animator>();
         spring.SetBool("TakeOff", true);
         Host.Send("SpringTop", "ResetAnimState");
         Assert.False(spring.GetBool("TakeOff"));
 
-        Run(() => shot.isPlaying, 2);
+        float resumedAt = 0;
+        Run(() => { if (resumedAt == 0 && title.speed == 1) resumedAt = Host.Get<float>(Find<Title>(), "currentPosition"); return shot.isPlaying; }, 2);
+        Assert.Equal(1.5f, resumedAt, 1);
         Assert.Equal(ReviveState.Revive, fox.reviveCount);
         Run(game.IsGamePaused, 2);
         Assert.False(shot.isPlaying);

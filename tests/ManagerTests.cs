@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
@@ -30,6 +32,7 @@ public class ManagerTests : GameTest
         FacebookService.shareSucceeds = FacebookService.loginSucceeds = true;
         PlayGamesPlatform.pickedSavedGame = SaveSystem.backupSaveFilename;
         PlayGamesPlatform.signInSucceeds = true;
+        PlayGamesPlatform.offline = false;
         base.Dispose();
     }
 
@@ -298,6 +301,29 @@ public class ManagerTests : GameTest
         PlayGamesPlatform.pickedSavedGame = "SaveBackup";
         Frames(4);
         Assert.Equal(new[] { "picker", "open SaveBackup", "read SaveBackup" }, calls.Skip(calls.Count - 3));
+
+        // Offline, the picker times out once and is not asked again.
+        PlayGamesPlatform.offline = true;
+        Rerun();
+        Frames(12);
+        Assert.Equal(new[] { "open SaveGP", "read SaveGP", "open SaveBackup", "commit SaveBackup", "picker" }, PlayGamesPlatform.Instance.calls);
+    }
+
+    [Fact]
+    public void CloudSaveReadBeforeTheLocalOneIsAppliedWhenItsTimestampMatches()
+    {
+        Frames(10);
+        var save = Manager.GetSave();
+        save.jumps = 7;
+        Manager.SetSave(save, true);
+        Frames(3);
+        PlayerPrefs.SetInt("jumps", 9);
+
+        var saves = new GameObject("Saves").AddComponent<SaveSystem>();
+        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(SaveSystem.gpSaveFilename,
+            DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, saves.SavedGameOpenedForLoad);
+        Frames(3);
+        Assert.Equal(7, saves.GetSave().jumps);
     }
 
     [Fact]

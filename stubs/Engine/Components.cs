@@ -12,13 +12,23 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
     }
 
-    public struct AnimatorClipInfo { }
+    public class AnimationClip
+    {
+        public float length = 1;
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+    }
 
     /// <summary>Plain: the state played with its normalized time and parameters; fires no events.</summary>
     public class Animator : Behaviour
     {
         public string state = "";
         public float normalizedTime;
+        // The current state's clip.
+        public AnimationClip clip = new AnimationClip();
         public float speed { get; set; } = 1;
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -35,7 +45,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = normalizedTime };
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new AnimatorClipInfo[1];
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new[] { new AnimatorClipInfo { clip = clip } };
     }
 
     public class Animation : Behaviour

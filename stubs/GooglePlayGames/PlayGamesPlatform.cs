@@ -12,6 +12,8 @@ namespace GooglePlayGames
     {
         // The saved game that the player picks in the select UI; null: the player backs out.
         public static string pickedSavedGame = "SaveBackup";
+        // Offline, the select UI answers with a timeout.
+        public static bool offline;
         // Whether the sign-in goes through; the host chooses it.
         public static bool signInSucceeds = true;
 

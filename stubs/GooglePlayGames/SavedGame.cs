@@ -14,7 +14,7 @@ namespace GooglePlayGames.BasicApi
 namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum SavedGameRequestStatus { Success = 1 }
-    public enum SelectUIStatus { SavedGameSelected = 1, UserClosedUI = 2 }
+    public enum SelectUIStatus { SavedGameSelected = 1, UserClosedUI = 2, TimeoutError = 3 }
     public enum ConflictResolutionStrategy { UseLongestPlaytime }
 
     public interface ISavedGameMetadata
@@ -80,7 +80,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
             Answer("picker", () =>
             {
                 string picked = PlayGamesPlatform.pickedSavedGame;
-                if (picked == null) callback(SelectUIStatus.UserClosedUI, null);
+                if (PlayGamesPlatform.offline) callback(SelectUIStatus.TimeoutError, null);
+                else if (picked == null) callback(SelectUIStatus.UserClosedUI, null);
                 else callback(SelectUIStatus.SavedGameSelected, new Metadata { Filename = picked });
             });
     }
