@@ -326,7 +326,7 @@ public class Character : MonoBehaviour
         {
             GetComponentInChildren<Animator>().SetBool("isJump", true);
             GetComponentInChildren<Animator>().speed =
-                Mathf.Pow(movingSpeed / 7f, 1.8f) * Mathf.Pow(3f / (float)jumpLength, 1.5f);
+                Mathf.Pow(movingSpeed / 7f, 1.8f) * Mathf.Pow(3f / jumpLength, 1.5f);
             if (shadow)
                 shadow.SetActive(false);
         }

@@ -20,7 +20,7 @@ public class HexCell : MonoBehaviour
     {
         if (hasBonus)
         {
-            bonus = (GameObject)Instantiate(bonusPrefab, transform.position + new Vector3(0, 0.7f, 0), Quaternion.identity);
+            bonus = Instantiate(bonusPrefab, transform.position + new Vector3(0, 0.7f, 0), Quaternion.identity);
             bonus.transform.parent = transform;
         }
     }
@@ -68,7 +68,7 @@ public class HexCell : MonoBehaviour
         {
             character.Boost();
             // The fox keeps the trail it has; a second one is not needed.
-            GameObject trail = (GameObject)Instantiate(GetComponent<BoostCell>().trailPrefab);
+            GameObject trail = Instantiate(GetComponent<BoostCell>().trailPrefab);
             if (!character.SetBoostPS(ref trail))
                 Destroy(trail);
         }

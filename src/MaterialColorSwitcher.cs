@@ -56,7 +56,7 @@ public class MaterialColorSwitcher : MonoBehaviour {
       float k = Mathf.Clamp01(time / lerpTime);
       // Colour entries 0, 1 and 2 map to _ColorMain, _MidColor and _SpecColor. Alpha is not lerped
       // and falls back to the Color constructor default.
-      Color c = new Color(Mathf.Lerp(colorFrom[0].r, colorTo[0].r, k), Mathf.Lerp(colorFrom[0].g, colorTo[0].g, k), Mathf.Lerp(colorFrom[0].b, colorTo[0].b, k)); ;
+      Color c = new Color(Mathf.Lerp(colorFrom[0].r, colorTo[0].r, k), Mathf.Lerp(colorFrom[0].g, colorTo[0].g, k), Mathf.Lerp(colorFrom[0].b, colorTo[0].b, k));
       m.SetColor("_ColorMain", c);
       Color c1 = new Color(Mathf.Lerp(colorFrom[1].r, colorTo[1].r, k), Mathf.Lerp(colorFrom[1].g, colorTo[1].g, k), Mathf.Lerp(colorFrom[1].b, colorTo[1].b, k));
       m.SetColor("_MidColor", c1);

@@ -44,7 +44,7 @@ public static class PoolManager
     private static ObjectPoolContainer<GameObject> CreateContainer(GameObject prefab)
     {
         var container = new ObjectPoolContainer<GameObject>();
-        container.Item = (GameObject)Object.Instantiate(prefab);
+        container.Item = Object.Instantiate(prefab);
         container.Item.SetActive(false);
         return container;
     }

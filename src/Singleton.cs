@@ -36,6 +36,6 @@ public class Singleton<T> : MonoBehaviour where T:Singleton<T>
             return instance;
         }
 
-        set { Singleton<T>.instance = (T)value; }
+        set { Singleton<T>.instance = value; }
     }
 }

@@ -41,7 +41,7 @@ public class StartPS : MonoBehaviour
             DestroyImmediate(t.gameObject);
         }
 
-        ps = ((GameObject) Instantiate(psPrefab)).GetComponent<ParticleSystem>();    
+        ps = Instantiate(psPrefab).GetComponent<ParticleSystem>();    
         ps.name = "WhalePS";
         ps.transform.parent = transform;
     }
