@@ -301,7 +301,6 @@ public class Character : MonoBehaviour
             } else if (currentCell.HasFeature<ShiftGravityCell>()) {
                 foxSounds.Jump();
                 BaseGameManager<LevelGameManager>.GetInstance().GCJump();
-                var jump = currentCell.GetComponent<ShiftGravityCell>();
                 isSlowJump = true;
                 isShifJump = true;
                 isJumping = true;

@@ -79,8 +79,6 @@ public class FinishScreen : MonoBehaviour
 
 	void OnEnable()
 	{
-		Transform currentLevel = transform.parent;
-
 		this.facebook.interactable = true;
 
 		this.GetComponent<Animator>().enabled = true;

@@ -80,8 +80,6 @@ public class GameOverScreen : MonoBehaviour
 			this.mainMenuButton.gameObject.SetActive(true);	
 		}
 
-		Transform currentLevel = transform.parent;
-
 		if (!rewindEnabled) {
 			this.animator.Play("Base Layer.GameOver", 0, 0.0f);
 		} else {

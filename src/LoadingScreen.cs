@@ -40,7 +40,6 @@ public class LoadingScreen : MonoBehaviour
 		if (BaseGameManager<LevelGameManager>.GetInstance().LevelId == 0)
         {
 			this.tutorialBackground.SetActive(true);
-			Transform currentLevel = this.tutorialBackground.transform.parent;
 			if (noiseAndScratches) {
 				noiseAndScratches.enabled = false;
 			}
@@ -48,7 +47,6 @@ public class LoadingScreen : MonoBehaviour
 		else
 		{
 			this.tutorialBackground.SetActive(false);
-			Transform currentLevel = this.tutorialBackground.transform.parent;
 			if (noiseAndScratches) {
 				noiseAndScratches.enabled = true;
 			}
