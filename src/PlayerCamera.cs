@@ -64,9 +64,9 @@ public class PlayerCamera : MonoBehaviour
         }
 
         float yaw1 = 180f + orientation.eulerAngles.y;
-        // 57.29578 converts radians to degrees. The 180 offset puts the arm behind the character:
-        // moving along +z gives yaw 180 and a -z offset.
-        float yaw2 = 180f + 57.29578f * Mathf.Atan2(character.movingDirectionVector.x, character.movingDirectionVector.z);
+        // The 180 offset puts the arm behind the character: moving along +z gives yaw 180 and a -z
+        // offset.
+        float yaw2 = 180f + Mathf.Rad2Deg * Mathf.Atan2(character.movingDirectionVector.x, character.movingDirectionVector.z);
 
         float targetYaw = yaw1;
         float d = DegreeMinus(yaw2, armYaw);
@@ -84,11 +84,11 @@ public class PlayerCamera : MonoBehaviour
         armYaw = FormatDegree(armYaw);
 
         Vector3 targetPosition = character.transform.position;
-        // This is a spherical offset, and 0.017453292 is radians per degree. With length 7.5 and
-        // pitch 40, the camera sits about 4.82 up and 5.75 back horizontally.
-        targetPosition.x += armLength * Mathf.Cos(0.017453292f * armPitch) * Mathf.Sin(0.017453292f * armYaw);
-        targetPosition.y += armLength * Mathf.Sin(0.017453292f * armPitch);
-        targetPosition.z += armLength * Mathf.Cos(0.017453292f * armPitch) * Mathf.Cos(0.017453292f * armYaw);
+        // This is a spherical offset. With length 7.5 and pitch 40, the camera sits about 4.82 up
+        // and 5.75 back horizontally.
+        targetPosition.x += armLength * Mathf.Cos(Mathf.Deg2Rad * armPitch) * Mathf.Sin(Mathf.Deg2Rad * armYaw);
+        targetPosition.y += armLength * Mathf.Sin(Mathf.Deg2Rad * armPitch);
+        targetPosition.z += armLength * Mathf.Cos(Mathf.Deg2Rad * armPitch) * Mathf.Cos(Mathf.Deg2Rad * armYaw);
 
         // While paused, armYaw keeps integrating but the transform and FOV stay frozen.
         if (!gameplay.IsGamePaused())
