@@ -40,7 +40,7 @@ public class Character : MonoBehaviour
     private float distanceToNextCell;
     private bool isFastTurnAvailable;
     private bool isJumping;
-    private bool isShifJump;
+    private bool isShiftJump;
     private bool isSlowJump;
     public bool isFinished = false;
     public ReviveState reviveCount = ReviveState.NoRevive;
@@ -97,7 +97,7 @@ public class Character : MonoBehaviour
         float angle = 180 + Mathf.Rad2Deg * Mathf.Atan2(movingDirectionVector.x, movingDirectionVector.z);
         gameplay.playerCamera.ResetArmYaw(angle);
 
-        isShifJump = false;
+        isShiftJump = false;
     }
     public void Revive() {        
         isInputEnabled = true;
@@ -133,7 +133,7 @@ public class Character : MonoBehaviour
         float angle = 180 + Mathf.Rad2Deg * Mathf.Atan2(movingDirectionVector.x, movingDirectionVector.z);
         gameplay.playerCamera.ResetArmYaw(angle);
 
-        isShifJump = false;
+        isShiftJump = false;
     }
     public void Restart()
     {
@@ -208,7 +208,7 @@ public class Character : MonoBehaviour
                 var jumpCell = currentCell.GetComponent<JumpCell>();
                 isSlowJump = jumpCell.slowJump;
                 isJumping = true;
-                isShifJump = false;
+                isShiftJump = false;
                 if (skrPS != null)
                     skrPS.Pause();
                 jumpStartPoint = currentCellPoint;                
@@ -235,7 +235,7 @@ public class Character : MonoBehaviour
                 BaseGameManager<LevelGameManager>.GetInstance().GCJump();
                 isInMovementJump = true;
                 isJumping = true;
-                isShifJump = false;
+                isShiftJump = false;
                 if (skrPS != null)
                     skrPS.Pause();
                 jumpStartPoint = currentCellPoint;
@@ -302,7 +302,7 @@ public class Character : MonoBehaviour
                 foxSounds.Jump();
                 BaseGameManager<LevelGameManager>.GetInstance().GCJump();
                 isSlowJump = true;
-                isShifJump = true;
+                isShiftJump = true;
                 isJumping = true;
                 if (skrPS != null)
                     skrPS.Pause();
@@ -444,7 +444,7 @@ public class Character : MonoBehaviour
                 isJumping = false;
                 GetComponentInChildren<Animator>().SetBool("isJump", false);
                 GetComponentInChildren<Animator>().speed = 1;                
-                isShifJump = false;
+                isShiftJump = false;
                 // Each landed tile moves speedModifier one step toward zero. If a fractional value
                 // crosses zero, it is clamped to 0 so a boost never turns into a slowdown.
                 if (speedModifier != 0) {
@@ -536,7 +536,7 @@ public class Character : MonoBehaviour
             float yOffSet = jumpLength / 2f;
             float multiplier = 1;
 
-            float height = isShifJump ? 0 : Mathf.Sin(t * multiplier * Mathf.PI) * 
+            float height = isShiftJump ? 0 : Mathf.Sin(t * multiplier * Mathf.PI) * 
                 yOffSet + (tCellHeight - sCellHeight) * t;
             float takeOffY = sCellHeight + characterHeight + height;
             

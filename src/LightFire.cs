@@ -39,17 +39,17 @@ public class LightFire : MonoBehaviour
     {
         if (updateCoroutine == null)
         {
-            updateCoroutine = StartCoroutine(UpdateLightIntesity());
+            updateCoroutine = StartCoroutine(UpdateLightIntensity());
         }
         else
         {
             StopCoroutine(updateCoroutine);
-            updateCoroutine = StartCoroutine(UpdateLightIntesity());
+            updateCoroutine = StartCoroutine(UpdateLightIntensity());
         }
         isFiredUp = false;
     }
 
-    IEnumerator UpdateLightIntesity()
+    IEnumerator UpdateLightIntensity()
     {
         float time = 0;
         while (time < period)
