@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 
 /// <summary>
 /// The game's manager, kept across scenes: save, strings, energy, level loading and the outside
@@ -60,7 +58,7 @@ public class LevelGameManager : BaseGameManager<LevelGameManager>
 		Social.localUser.Authenticate(success =>
 		{
 			if (success)
-				OpenGPSave(GetComponent<SaveSystem>().SavedGameOpenedForLoad);
+				GetComponent<SaveSystem>().OpenGPSave(SaveSystem.gpSaveFilename, GetComponent<SaveSystem>().SavedGameOpenedForLoad);
 		});
 		StartGame();
 	}
@@ -79,13 +77,7 @@ public class LevelGameManager : BaseGameManager<LevelGameManager>
 	{
 		GetComponent<SaveSystem>().SetSave(save, forceCloud);
 		if (forceCloud && Social.localUser.authenticated)
-			OpenGPSave(GetComponent<SaveSystem>().SavedGameOpenedForSave);
-	}
-
-	void OpenGPSave(Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
-	{
-		PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(SaveSystem.gpSaveFilename,
-			DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, callback);
+			GetComponent<SaveSystem>().OpenGPSave(SaveSystem.gpSaveFilename, GetComponent<SaveSystem>().SavedGameOpenedForSave);
 	}
 
 	/// <summary>

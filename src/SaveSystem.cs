@@ -132,7 +132,7 @@ public class SaveSystem : MonoBehaviour
 	/// <summary>
 	/// If the slot is in conflict, the plugin keeps the version with the longest playtime.
 	/// </summary>
-	void OpenGPSave(string filename, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+	public void OpenGPSave(string filename, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 	{
 		((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(filename,
 			DataSource.ReadCacheOrNetwork,
