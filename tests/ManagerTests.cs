@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -320,8 +319,7 @@ public class ManagerTests : GameTest
         PlayerPrefs.SetInt("jumps", 9);
 
         var saves = new GameObject("Saves").AddComponent<SaveSystem>();
-        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(SaveSystem.gpSaveFilename,
-            DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, saves.SavedGameOpenedForLoad);
+        saves.OpenGPSave(SaveSystem.gpSaveFilename, saves.SavedGameOpenedForLoad);
         Frames(3);
         Assert.Equal(7, saves.GetSave().jumps);
     }
